@@ -672,9 +672,8 @@ namespace Exo_ApiWrapper_NET
 
         public String Exo_Api_Pe_PrinterEnum(IntPtr hPrinterEnum, Boolean fReset)
         {
-            // The 512-byte buffer matches the SizeConst of the native enum-name call. The whole
-            // buffer is decoded, so the string returned keeps any trailing zero characters up to
-            // 512 bytes.
+            // The 512-byte buffer matches the SizeConst of the native enum-name call. The name
+            // ends at the first zero byte, where the native string ends.
             byte[] ret = new byte[512];
             uint boolReset;
 
@@ -689,7 +688,7 @@ namespace Exo_ApiWrapper_NET
             // end-of-enumeration error, gives null.
             if (printerEnumName(hPrinterEnum, ret, Convert.ToUInt32(ret.Length), boolReset) == 1)
             {
-                return Encoding.UTF8.GetString(ret, 0, ret.Length);
+                return Encoding.UTF8.GetString(ret, 0, ret.Length).Split('\0')[0];
             }
             else return null;
         }
