@@ -249,16 +249,16 @@ namespace Exo_ApiWrapper_NET
             // flash
             public byte ubProtocolRevision;
             /// <summary>
-            /// A 6-by-21 array is marshalled as 126 consecutive chars in row-major order, which is
-            /// one 21-char row for each of the six flash indices 0 to 5.
+            /// 126 consecutive chars, one 21-char row for each of the six flash indices 0 to 5;
+            /// row i starts at i * 21.
             /// </summary>
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6 * 21)]
-            public char[,] szInfo = new char[(int)6, (int)21];
+            public char[] szInfo = new char[6 * 21];
             /// <summary>
-            /// Six rows of two ushorts each, which is 24 bytes in the packet.
+            /// Six rows of two ushorts each, which is 24 bytes in the packet; row i starts at i * 2.
             /// </summary>
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6 * 2)]
-            public ushort[,] wCrc16 = new ushort[(int)6, (int)2];
+            public ushort[] wCrc16 = new ushort[6 * 2];
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
             public byte[] ubState = new byte[6];
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]

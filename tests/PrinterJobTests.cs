@@ -47,6 +47,7 @@ namespace Exo_ApiWrapper_NET
                     case ushort value: writer.Write(value); break;
                     case uint value: writer.Write(value); break;
                     case byte[] value: writer.Write(value); break;
+                    case ushort[] value: Array.ForEach(value, writer.Write); break;
                     default: throw new ArgumentException("no packet field type: " + field.GetType());
                 }
             }
@@ -137,7 +138,12 @@ namespace Exo_ApiWrapper_NET
             byte[] info = Packet(ExoApiWrapper.D_EXO_API_DATA_PACKET_ID_PRINTER_INFO,
                 (byte)0, Text("PN-4711", 17), Text("SN-0815", 17), Text("2026-12-01", 17), 0x11u, 0x22u, 0x33u,
                 Text("FW-1", 17), Text("V1.02", 11), Text("Dec 01 2026", 13), 9u);
-            File.WriteAllBytes(PrinterFile("reply"), status.Concat(info).ToArray());
+            byte[] flashInfo = new byte[6 * 21];
+            Text("FONT 5x7 V1.3", 21).CopyTo(flashInfo, ExoApiWrapper.D_EXO_API_PRINTER_FLASH_FA_INDEX_FONT_1 * 21);
+            ushort[] crc16 = Enumerable.Range(1, 6 * 2).Select(i => (ushort)(0x1000 * i + i)).ToArray();
+            byte[] states = { 1, 1, 0, 2, 3, 4 };
+            byte[] flash = Packet(ExoApiWrapper.D_EXO_API_DATA_PACKET_ID_PRINTER_FLASH, (byte)0, flashInfo, crc16, states, new byte[6]);
+            File.WriteAllBytes(PrinterFile("reply"), status.Concat(info).Concat(flash).ToArray());
             IntPtr hPrinter = m_api.Exo_Api_Pio_PrinterOpen("P1", ExoApiWrapper.D_EXO_API_PIO_OPT_NONE, 1000);
 
             ExoApiWrapper.TS_EXO_API_PCKT_HEADER header = new ExoApiWrapper.TS_EXO_API_PCKT_HEADER();
@@ -160,6 +166,13 @@ namespace Exo_ApiWrapper_NET
             Assert.Equal(new uint[] { 0x11, 0x22, 0x33 }, new uint[] { printerInfo.dwSysConfig, printerInfo.dwSysSensor, printerInfo.dwSysFeature });
             Assert.Equal("Dec 01 2026", new string(printerInfo.szFwDate).TrimEnd('\0'));
             Assert.Equal(9u, printerInfo.dwFwPatch);
+
+            ExoApiWrapper.TS_EXO_API_PCKT_PRINTER_FLASH printerFlash = new ExoApiWrapper.TS_EXO_API_PCKT_PRINTER_FLASH();
+            Assert.Equal((uint)flash.Length, m_api.Exo_Api_Pio_PrinterRead(hPrinter, header, printerFlash, 1000));
+            Assert.Equal(ExoApiWrapper.D_EXO_API_DATA_PACKET_ID_PRINTER_FLASH, header.ubId);
+            Assert.Equal("FONT 5x7 V1.3", new string(printerFlash.szInfo, ExoApiWrapper.D_EXO_API_PRINTER_FLASH_FA_INDEX_FONT_1 * 21, 21).TrimEnd('\0'));
+            Assert.Equal(crc16, printerFlash.wCrc16);
+            Assert.Equal(states, printerFlash.ubState);
             m_api.Exo_Api_Pio_PrinterClose(hPrinter);
         }
 
