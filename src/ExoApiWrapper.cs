@@ -566,12 +566,11 @@ namespace Exo_ApiWrapper_NET
             // The buffer is the struct size plus 4 header bytes, so one read can fill both the
             // header and the packet. Example: a 30-byte struct asks the printer for 34 bytes.
             byteArray = new byte[structSize + 4];
-            uint param2 = (uint)structSize + 4;
 
             // The native result is kept and returned as is. The buffer is parsed whatever that
             // result is, so on a short or failed read the structures get whatever bytes the zeroed
             // buffer holds.
-            returnValue = Exo_Api_Pio_PrinterRead(hPrinterIo, byteArray, param2, dwTimeoutMs);
+            returnValue = Exo_Api_Pio_PrinterRead(hPrinterIo, byteArray, (uint)byteArray.Length, dwTimeoutMs);
 
             try
             {
@@ -588,8 +587,8 @@ namespace Exo_ApiWrapper_NET
 
                 // The packet body starts at byte 4, right after the header, and is copied into
                 // unmanaged memory because PtrToStructure needs a pointer, not a managed array.
-                buff = Marshal.AllocHGlobal((int)(byteArray.Length - 4));
-                Marshal.Copy(byteArray, 4, buff, (int)(byteArray.Length - 4));
+                buff = Marshal.AllocHGlobal(byteArray.Length - 4);
+                Marshal.Copy(byteArray, 4, buff, byteArray.Length - 4);
                 // PtrToStructure fills the caller's existing object in place, so dataStruct must
                 // be an instance of a class with sequential layout, not a boxed struct.
                 Marshal.PtrToStructure(buff, dataStruct);
@@ -628,7 +627,7 @@ namespace Exo_ApiWrapper_NET
         /// <returns>D_EXO_API_ERR_NONE or various errors</returns>
         public uint Exo_Api_Pio_PrinterWrite(IntPtr hPrinterIo, char[] pubData, uint nData, uint dwTimeOutMs)
         {
-            uint numWrite = (uint)nData;
+            uint numWrite = nData;
 
             // Writes at most as many chars as the array holds, so an nData larger than the array
             // cannot read past its end. An nData of zero sends an empty buffer.
@@ -639,16 +638,14 @@ namespace Exo_ApiWrapper_NET
 
             byte[] tempData = new byte[numWrite];
 
-            for (uint i = 0; i < (uint)numWrite; i++)
+            for (uint i = 0; i < numWrite; i++)
             {
                 // Each char is cut to its low 8 bits, so only characters up to 0xFF arrive
                 // unchanged, and higher characters lose their upper byte.
                 tempData[i] = (byte)pubData[i];
             }
 
-            uint ret = printerWrite(hPrinterIo, tempData, numWrite, dwTimeOutMs);
-
-            return ret;
+            return printerWrite(hPrinterIo, tempData, numWrite, dwTimeOutMs);
         }
 
         public uint Exo_Api_Pio_PrinterPrintImage(IntPtr hPrinterIo, [MarshalAs(UnmanagedType.LPStr)] string strFile, uint dwTimeOutMs)
